@@ -124,6 +124,9 @@ public class Citizen : MonoBehaviour {
 	}
 
 	private void OnTriggerEnter(Collider other) {
+		if (other.gameObject.tag == "Door") {
+			other.gameObject.GetComponent<Animator>().SetBool("IsOpen", true);
+		}
 	}
 
 	private void OnTriggerExit(Collider other) {
