@@ -27,7 +27,8 @@ Application.Quit();
 
 static string Describe(GameObject shown) {
 	Vector3 at = shown.transform.position;
-	string text = FormattableString.Invariant($"{shown.name} ({at.x:0.00}, {at.y:0.00}, {at.z:0.00})");
+	float facing = shown.transform.rotation.eulerAngles.y;
+	string text = FormattableString.Invariant($"{shown.name} ({at.x:0.00}, {at.y:0.00}, {at.z:0.00}) facing {facing:0}");
 	if (shown.GetComponent<Player>() is Player player) text += $" HP {player.HP} Inventory \"{player.Inventory}\"";
 	if (shown.GetComponent<PlayerCopy>() is PlayerCopy ghost) text += $" HP {ghost.HP}";
 	if (shown.GetComponent<DestroyObject>() is DestroyObject prop) text += $" HP {prop.HP}";
