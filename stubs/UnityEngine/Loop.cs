@@ -106,7 +106,7 @@ namespace UnityEngine {
 			float after = before + body.velocity.y * step;
 			body.transform.position += body.velocity * step;
 			var floors = Boxes().Where(box => !box.isTrigger && box.gameObject != body.gameObject &&
-				box.max.y <= before + 0.001f && box.max.y >= after && feet.Any(foot => Across(foot, box))).ToList();
+				box.max.y <= before + BoxCollider.Slack && box.max.y >= after && feet.Any(foot => Across(foot, box))).ToList();
 			if (floors.Count == 0) return;
 			body.transform.position += new Vector3(0, floors.Max(box => box.max.y) - after, 0);
 			body.velocity = new Vector3(body.velocity.x, 0, body.velocity.z);

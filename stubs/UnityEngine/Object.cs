@@ -157,7 +157,7 @@ namespace UnityEngine {
 
 	// An axis-aligned box around the object's position.
 	public class BoxCollider : Collider {
-		const float Slack = 0.001f;
+		internal const float Slack = 0.001f;
 		public Vector3 center;
 		public Vector3 size = new Vector3(1, 1, 1);
 
