@@ -7,8 +7,6 @@ using UnityEngine.AI;
 /// in place of the art, and registers it so that Application.LoadLevel(0) builds it again.
 /// </summary>
 public static class Level {
-	static readonly Vector3 BodySize = new Vector3(1, 1.5f, 1);
-
 	// Run files are run<N>.txt in the folder, which is created if missing.
 	public static void Open(string folder) {
 		Directory.CreateDirectory(folder);
@@ -95,10 +93,11 @@ public static class Level {
 		box.isTrigger = trigger;
 	}
 
-	static GameObject Body(string name, string tag, Vector3 position) {
+	// Citizens are 1 high: their underfoot sphere reaches only 0.6 below their middle.
+	static GameObject Body(string name, string tag, Vector3 position, float height = 1.5f) {
 		GameObject body = Make(name, position, tag);
 		body.AddComponent<Animator>();
-		Box(body, BodySize, false);
+		Box(body, new Vector3(1, height, 1), false);
 		return body;
 	}
 
@@ -128,7 +127,7 @@ public static class Level {
 	}
 
 	static void AddCitizen(string name, string botType, float x, float z, GameObject corpse, params Vector2[] points) {
-		GameObject body = Body(name, "Citizen", new Vector3(x, 0.75f, z));
+		GameObject body = Body(name, "Citizen", new Vector3(x, 0.5f, z), 1);
 		body.AddComponent<Rigidbody>();
 		body.AddComponent<NavMeshAgent>();
 		Citizen citizen = body.AddComponent<Citizen>();

@@ -112,8 +112,8 @@ public class Citizen : MonoBehaviour {
 		// The sphere always overlaps the citizen's own collider, so more than one hit means
 		// something else is underfoot.
 		if (Physics.OverlapSphere(transform.position - new Vector3(0, 0.5f, 0), 0.1f).Length > 1) 
-			anim.SetBool("IsJump", true);
-		else anim.SetBool("IsJump", false);
+			anim.SetBool("IsJump", false);
+		else anim.SetBool("IsJump", true);
 
 		if (BotType == "agressive") {
 			if (!anim.GetBool("IsJump")) {
@@ -145,7 +145,7 @@ public class Citizen : MonoBehaviour {
 	}
 
 	void Attack() {
-		attack_timer -= Time.fixedDeltaTime;
+		attack_timer -= Time.deltaTime;
 		if (attack != 0 && attack_timer <= 0) {
 			// AttackRate is the minimum time between two swings.
 			attack_timer = WeaponObject.GetComponent<Weapon>().AttackRate;

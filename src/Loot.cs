@@ -24,5 +24,6 @@ public class Loot : MonoBehaviour
 
 	public void Destroy() {
 		destroying = true;
+		GetComponent<Collider>().enabled = false;
 	}
 }

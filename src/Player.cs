@@ -57,7 +57,10 @@ public class Player : MonoBehaviour {
 		old_is_walk = anim.GetBool("IsWalk"); 
 
 		// Death reloads the current scene.
-		if (HP <= 0) Application.LoadLevel(Application.loadedLevel);
+		if (HP <= 0) {
+			EndCopy();
+			Application.LoadLevel(Application.loadedLevel);
+		}
 	}
 
     private void FixedUpdate() {
@@ -139,9 +142,7 @@ public class Player : MonoBehaviour {
 
 	void Attack() {
 		attack = Input.GetAxis("Attack");
-		// The timer counts down by the fixed step although this runs once per frame, so its pace
-		// follows the frame rate.
-		attack_timer -= Time.fixedDeltaTime;
+		attack_timer -= Time.deltaTime;
 		if (attack != 0 && attack_timer <= 0) {
 			attack_timer = WeaponObject.GetComponent<Weapon>().AttackRate;
 
@@ -186,7 +187,7 @@ public class Player : MonoBehaviour {
 			write_file = new System.IO.FileStream(CopyPath + copy_count + CopyType, System.IO.FileMode.CreateNew, System.IO.FileAccess.Write);
 			writer = new System.IO.StreamWriter(write_file);
 		}
-		catch {
+		catch when (System.IO.File.Exists(CopyPath + copy_count + CopyType)) {
 			copy_count++;
 			StartCopy();
 		}
@@ -197,7 +198,7 @@ public class Player : MonoBehaviour {
 		string name = (float)System.Math.Round(transform.position.x, 2) + "|" +
 			(float)System.Math.Round(transform.position.y, 2) + "|" +
 			(float)System.Math.Round(transform.position.z, 2) + "|" +
-			(float)System.Math.Round(transform.rotation.y, 1) + "|";
+			(float)System.Math.Round(transform.rotation.eulerAngles.y, 1) + "|";
 		if (anim.GetBool("IsJump")) name += "j";
 		else if (anim.GetBool("IsWalk")) name += "w";
 		else name += "i";
@@ -227,7 +228,7 @@ public class Player : MonoBehaviour {
 	}
 
 	void EndPaste() {
-		read_file.Close();
+		read_file?.Close();
 	}
 
 	private void OnApplicationQuit() {

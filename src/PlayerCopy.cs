@@ -40,6 +40,7 @@ public class PlayerCopy : MonoBehaviour
 		if (HP <= 0) {
 			Destroy(gameObject);
 			Instantiate(Dead, transform.position - new Vector3(0, 0.65f, 0), transform.rotation);
+			EndWay();
 		}
 		if (anim.GetBool("IsHit")) CanAttack();
 		else CanNotAttack();
@@ -109,9 +110,7 @@ public class PlayerCopy : MonoBehaviour
 				rot_y_num = float.Parse(rot_y);
 
 			transform.position = new Vector3(x_num, y_num, z_num);
-			// Only the y component is restored; w is kept from the current rotation, so the result
-			// may not be a unit quaternion.
-			transform.rotation = new Quaternion(0, rot_y_num, 0, transform.rotation.w);
+			transform.rotation = Quaternion.Euler(new Vector3(0, rot_y_num, 0));
 
 			if (e.Contains("j")) anim.SetBool("IsJump", true);
 			else anim.SetBool("IsJump", false);

@@ -106,7 +106,7 @@ public class GameTests : IDisposable {
 		Assert.False(coin.Marker.activeSelf);
 		Place("Player", -3, 0);
 		Frames(1);
-		Frames(1, "Pick");
+		Frames(2, "Pick");
 		Assert.Equal("coin", Hero().Inventory);
 		Frames(30);
 		Assert.Null(Find("coin"));
@@ -136,7 +136,13 @@ public class GameTests : IDisposable {
 		Application.Quit();
 		string[] lines = File.ReadAllLines(RunFile(1));
 		Assert.Equal(20, lines.Length);
-		Assert.Equal($"{2f}|{0.75f}|{0}|{0.7f}|w", lines[19]);
+		Assert.Equal($"{2f}|{0.75f}|{0}|{90f}|w", lines[19]);
+		// A missing folder fails once; the player goes on unrecorded.
+		Directory.Delete(folder, true);
+		Application.LoadLevel(0);
+		Frames(1, "Horizontal");
+		Directory.CreateDirectory(folder);
+		Assert.Equal(0.1, Hero().transform.position.x, 2);
 	}
 
 	[Fact]
@@ -238,6 +244,7 @@ public class GameTests : IDisposable {
 		Frames(80);
 		Assert.True(first == null);
 		Assert.True(File.Exists(RunFile(2)));
+		Assert.True(float.Parse(File.ReadLines(RunFile(1)).Last().Split('|')[1]) < -10);
 		Assert.Contains(Object.FindObjectsOfType<PlayerCopy>(), ghost => ghost.transform.position.x == 7);
 	}
 
