@@ -74,30 +74,30 @@ public class Citizen : MonoBehaviour {
 	private void FixedUpdate() {
 		// Witness check: a fighter (ghost copy or player) in its hitting state, with some corpse,
 		// both within SeeDist.
-		GameObject[] Copies = GameObject.FindGameObjectsWithTag("Dead");
-		GameObject[] Copy = GameObject.FindGameObjectsWithTag("PlayerCopy");
+		GameObject[] Corpses = GameObject.FindGameObjectsWithTag("Dead");
+		GameObject[] Copies = GameObject.FindGameObjectsWithTag("PlayerCopy");
 		GameObject Player = GameObject.FindGameObjectWithTag("Player");
 
-		for (int i = 0; i < Copy.Length; i++) 
-			for (int k = 0; k < Copies.Length; k++)
-				if (Vector3.Distance(transform.position, Copy[i].transform.position) < SeeDist &&
-					Vector3.Distance(transform.position, Copies[k].transform.position) < SeeDist &&
-					Copy[i].GetComponent<Animator>().GetBool("IsHit")) {
+		for (int i = 0; i < Copies.Length; i++) 
+			for (int k = 0; k < Corpses.Length; k++)
+				if (Vector3.Distance(transform.position, Copies[i].transform.position) < SeeDist &&
+					Vector3.Distance(transform.position, Corpses[k].transform.position) < SeeDist &&
+					Copies[i].GetComponent<Animator>().GetBool("IsHit")) {
 					if (BotType != "agressive" && BotType != "police") {
-						CallPolice(Copy[i]);
+						CallPolice(Copies[i]);
 						// The break leaves only the inner corpse loop; later copies are still
 						// checked, so the last witnessed one wins.
 						break;
 					} else {
 						attack = 1;
-						followObject = Copy[i];
+						followObject = Copies[i];
 						break;
 					}
 				}
 
-		for (int i = 0; i < Copies.Length; i++)
+		for (int i = 0; i < Corpses.Length; i++)
 			if (Vector3.Distance(transform.position, Player.transform.position) < SeeDist &&
-				Vector3.Distance(transform.position, Copies[i].transform.position) < SeeDist &&
+				Vector3.Distance(transform.position, Corpses[i].transform.position) < SeeDist &&
 				Player.GetComponent<Animator>().GetBool("IsHit")) {
 				if (BotType != "agressive" && BotType != "police") {
 					CallPolice(Player);
@@ -136,11 +136,11 @@ public class Citizen : MonoBehaviour {
 	}
 
 	void NextPoint() {
-		int count = 0;
-		// If MovePoint is not in Points (start, after fleeing or following), count stays 0 and the
+		int current = 0;
+		// If MovePoint is not in Points (start, after fleeing or following), current stays 0 and the
 		// route resumes at Points[1].
-		for (int i = 0; i < Points.Length; i++) if (Points[i] == MovePoint) { count = i; break; }
-		if (count + 1 < Points.Length) MovePoint = Points[count + 1];
+		for (int i = 0; i < Points.Length; i++) if (Points[i] == MovePoint) { current = i; break; }
+		if (current + 1 < Points.Length) MovePoint = Points[current + 1];
 		else MovePoint = Points[0];
 	}
 
@@ -164,21 +164,21 @@ public class Citizen : MonoBehaviour {
 		// citizen after the fighter; once it falls below zero it runs instead.
 		if (RunTimer >= 0) {
 			MovePoint = new Vector2(transform.position.x, transform.position.z);
-			Citizen[] Police = FindObjectsOfType<Citizen>();
-			for (int i = 0; i < Police.Length; i++) 
-				if (Police[i].BotType == "police") {
-					Police[i].followObject = new_follow;
+			Citizen[] Citizens = FindObjectsOfType<Citizen>();
+			for (int i = 0; i < Citizens.Length; i++) 
+				if (Citizens[i].BotType == "police") {
+					Citizens[i].followObject = new_follow;
 				}
 		} else {
-			bool n1 = false, n2 = false;
-			if (Random.Range(0, 2) == 1) n1 = true;
-			if (Random.Range(0, 2) == 1) n2 = true;
+			bool plus_z = false, plus_x = false;
+			if (Random.Range(0, 2) == 1) plus_z = true;
+			if (Random.Range(0, 2) == 1) plus_x = true;
 			// Flee to a random diagonal corner 25 units from the fighter on each axis, for example
 			// (10, 4) becomes (35, -21).
 			MovePoint = new Vector2(new_follow.transform.position.x, new_follow.transform.position.z);
-			if (n1) MovePoint += new Vector2(0, 25);
+			if (plus_z) MovePoint += new Vector2(0, 25);
 			else MovePoint += new Vector2(0, -25);
-			if (n2) MovePoint += new Vector2(25, 0);
+			if (plus_x) MovePoint += new Vector2(25, 0);
 			else MovePoint += new Vector2(-25, 0);
 		}
 		RunTimer -= Time.deltaTime;
