@@ -120,12 +120,12 @@ public class Player : MonoBehaviour {
 
     void Rotate() {
         if (hor != 0 || vert != 0) {
-			Quaternion rotat = Quaternion.Euler(new Vector3(
+			Quaternion target_rotation = Quaternion.Euler(new Vector3(
                 transform.rotation.eulerAngles.x, 
                 360 * Mathf.Atan2(hor, vert) / (2 * Mathf.PI), 
                 transform.rotation.eulerAngles.z
 				));
-            transform.rotation = Quaternion.RotateTowards(transform.rotation, rotat, Time.deltaTime * 100 * RotateSpeed);
+            transform.rotation = Quaternion.RotateTowards(transform.rotation, target_rotation, Time.deltaTime * 100 * RotateSpeed);
         }
     }
 
@@ -195,15 +195,15 @@ public class Player : MonoBehaviour {
 
 	void Copy() {
 		// Line format "x|y|z|rotY|state": state is one of j, w or i, followed by h while hitting.
-		string name = (float)System.Math.Round(transform.position.x, 2) + "|" +
+		string line = (float)System.Math.Round(transform.position.x, 2) + "|" +
 			(float)System.Math.Round(transform.position.y, 2) + "|" +
 			(float)System.Math.Round(transform.position.z, 2) + "|" +
 			(float)System.Math.Round(transform.rotation.eulerAngles.y, 1) + "|";
-		if (anim.GetBool("IsJump")) name += "j";
-		else if (anim.GetBool("IsWalk")) name += "w";
-		else name += "i";
-		if (anim.GetBool("IsHit")) name += "h";
-		writer.WriteLine(name);
+		if (anim.GetBool("IsJump")) line += "j";
+		else if (anim.GetBool("IsWalk")) line += "w";
+		else line += "i";
+		if (anim.GetBool("IsHit")) line += "h";
+		writer.WriteLine(line);
 	}
 
 	void Copy(string action) {

@@ -67,14 +67,14 @@ public class PlayerCopy : MonoBehaviour
 		// "Pick" lines carry no position; they turn on picking for the rest of the replay.
 		if (way_point == "Pick") Pick();
 		else {
-			int count = 0;
-				string x = "", y = "", z = "", rot_y = "", e = "";
+			int field = 0;
+				string x = "", y = "", z = "", rot_y = "", state = "";
 
 			// Splits the line on '|' into fields by position; characters after a fifth separator
 			// are ignored.
 			for (int i = 0; i < way_point.Length; i++) {
 				if (way_point[i] != '|') {
-					switch (count) {
+					switch (field) {
 						case 0:
 						x += way_point[i];
 						way_point.Replace(way_point[i].ToString(), "");
@@ -92,13 +92,13 @@ public class PlayerCopy : MonoBehaviour
 						way_point.Replace(way_point[i].ToString(), "");
 							break;
 						case 4:
-						e += way_point[i];
+						state += way_point[i];
 						way_point.Replace(way_point[i].ToString(), "");
 							break;
 					}
 				} else {
 					way_point.Replace(way_point[i].ToString(), "");
-					count += 1;
+					field += 1;
 				}
 			}
 
@@ -112,11 +112,11 @@ public class PlayerCopy : MonoBehaviour
 			transform.position = new Vector3(x_num, y_num, z_num);
 			transform.rotation = Quaternion.Euler(new Vector3(0, rot_y_num, 0));
 
-			if (e.Contains("j")) anim.SetBool("IsJump", true);
+			if (state.Contains("j")) anim.SetBool("IsJump", true);
 			else anim.SetBool("IsJump", false);
-			if (e.Contains("w")) anim.SetBool("IsWalk", true);
+			if (state.Contains("w")) anim.SetBool("IsWalk", true);
 			else anim.SetBool("IsWalk", false);
-			if (e.Contains("h")) anim.SetBool("IsHit", true);
+			if (state.Contains("h")) anim.SetBool("IsHit", true);
 			else anim.SetBool("IsHit", false);
 		}
 	}
