@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job (../shared/DESIGN.md), then the rules they rest on: each starts from a fresh level 0
+/// One test a feature, then the rules they rest on: each starts from a fresh level 0
 /// of the example, with a fresh folder for run files, and drives the stand-in's loop as a user would.
 /// </summary>
 public class GameTests : IDisposable {
